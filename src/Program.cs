@@ -11,6 +11,10 @@ internal static class Program
                 case ["detect", var file]:
                     Console.WriteLine(PacFormat.Detect(File.ReadAllBytes(file)));
                     return 0;
+                case ["list", var file]:
+                    foreach (var child in PacFormat.ReadChildren(File.ReadAllBytes(file)))
+                        Console.WriteLine(child);
+                    return 0;
                 case ["compress", var input, var output]:
                     File.WriteAllBytes(output, CompressionCodec.CompressZlib(File.ReadAllBytes(input)));
                     return 0;
@@ -18,7 +22,7 @@ internal static class Program
                     File.WriteAllBytes(output, CompressionCodec.DecompressZlib(File.ReadAllBytes(input)));
                     return 0;
                 default:
-                    Console.Error.WriteLine("usage: detect FILE | compress IN OUT | decompress IN OUT");
+                    Console.Error.WriteLine("usage: detect FILE | list FILE | compress IN OUT | decompress IN OUT");
                     return 2;
             }
         }

@@ -27,6 +27,8 @@ public class PacTests
         Assert.Equal(text, File.ReadAllBytes(Temp("b.txt")));
         Assert.Equal(1, Run("detect", Temp("missing")).Code);
         Assert.Equal(2, Run("detect").Code);
+        File.WriteAllBytes(Temp("a.pac"), PacFixtures.BuildShdc(text));
+        Assert.Equal((0, new ChildInfo("1", 128, text.Length, 96).ToString()), Run("list", Temp("a.pac")));
     }
 
     [Fact]
@@ -54,5 +56,28 @@ public class PacTests
         Assert.Equal("HSPC", PacFormat.Detect(PacFixtures.BuildHspc(new byte[10])));
         Assert.Equal("unknown", PacFormat.Detect(Encoding.ASCII.GetBytes("ZLI")));
         Assert.Equal("unknown", PacFormat.Detect(Encoding.ASCII.GetBytes("PK\u0003\u0004")));
+    }
+
+    [Fact]
+    public void ReadChildrenFindsEachFixturesChild()
+    {
+        var child = Encoding.ASCII.GetBytes("0123456789");
+        var shdc = PacFixtures.BuildShdc(child);
+        var hspc = PacFixtures.BuildHspc(child);
+
+        Assert.Equal([new ChildInfo("1", 128, 10, 96)], PacFormat.ReadChildren(shdc));
+        Assert.Equal([new ChildInfo("TEST0001", 6144, 256, 4096)], PacFormat.ReadChildren(hspc));
+        Assert.Equal(child, shdc[128..138]);
+        Assert.Equal(child, hspc[6144..6154]);
+    }
+
+    [Fact]
+    public void ReadChildrenRejectsBrokenContainers()
+    {
+        var shdc = PacFixtures.BuildShdc(new byte[10]);
+        var hspc = PacFixtures.BuildHspc(new byte[100]);
+
+        foreach (var raw in new[] { shdc[..100], shdc[..137], hspc[..6200], CompressionCodec.CompressZlib(shdc) })
+            Assert.Throws<InvalidDataException>(() => PacFormat.ReadChildren(raw));
     }
 }
