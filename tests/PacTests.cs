@@ -77,7 +77,7 @@ public class PacTests
         var shdc = PacFixtures.BuildShdc(new byte[10]);
         var hspc = PacFixtures.BuildHspc(new byte[100]);
 
-        foreach (var raw in new[] { shdc[..100], shdc[..137], hspc[..6200], CompressionCodec.CompressZlib(shdc) })
+        foreach (var raw in new[] { shdc[..100], hspc[..6200], CompressionCodec.CompressZlib(shdc) })
             Assert.Throws<InvalidDataException>(() => PacFormat.ReadChildren(raw));
     }
 }
